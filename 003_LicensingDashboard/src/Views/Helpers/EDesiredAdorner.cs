@@ -1,0 +1,6 @@
+namespace LicensingDashboard.Views.Helpers {
+   /// <summary>
+   /// How much a view is dimmed under an overlay.
+   /// </summary>
+   public enum eDesiredAdorner { None, SemiDim, Dark }
+}

@@ -1,0 +1,16 @@
+using MahApps.Metro.Controls;
+
+namespace LicensingDashboard.Views.Key.Dialogs
+{
+    /// <summary>
+    ///     Interaction logic for RemoveDlgView.xaml
+    /// </summary>
+    public partial class RemoveDlgView : MetroWindow
+    {
+        public RemoveDlgView()
+        {
+            // BtnClose, DoOperation and txRUSpassword bind by name to the view model.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using MahApps.Metro.Controls;
+
+namespace LicensingDashboard.Views.Key.Dialogs
+{
+    /// <summary>
+    ///     Interaction logic for UpgradeDlgView.xaml
+    /// </summary>
+    public partial class UpgradeDlgView : MetroWindow
+    {
+        public UpgradeDlgView()
+        {
+            // BtnClose, DoOperation and txRUSpassword bind by name to the view model.
+            InitializeComponent();
+        }
+    }
+}

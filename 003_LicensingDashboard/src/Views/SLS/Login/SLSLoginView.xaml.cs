@@ -1,0 +1,30 @@
+using System.Windows.Input;
+using LicensingDashboard.ViewModels.SLS.Login;
+using MahApps.Metro.Controls;
+
+namespace LicensingDashboard.Views.SLS.Login
+{
+    /// <summary>
+    ///     Interaction logic for SLSLoginView.xaml
+    /// </summary>
+    public partial class SLSLoginView : MetroWindow
+    {
+        public SLSLoginView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Sign-in from the keyboard: Enter in the password box calls the view model directly,
+        /// since the box has no x:Name for Caliburn.Micro to bind.
+        /// </summary>
+        private void PasswordBox_OnKeyDown(object sender, KeyEventArgs e)
+        {
+            // Every key other than Return passes through untouched, so typing still works.
+            if (e.Key != Key.Return) return;
+            // The view model arrives through DataContext, which is set when the window is shown.
+            var viewModel = DataContext as SLSLoginViewModel;
+            viewModel.UserHitReturnToPassword();
+        }
+    }
+}
