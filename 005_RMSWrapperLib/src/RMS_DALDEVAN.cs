@@ -1,4 +1,4 @@
-using RMS_Wrapper;
+using static RMS_Wrapper.RMS_Wrapper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

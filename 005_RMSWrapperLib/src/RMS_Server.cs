@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Threading.Tasks;
-using RMS_Wrapper;
+using static RMS_Wrapper.RMS_Wrapper;
 
 namespace RMS_WrapperLib
 {

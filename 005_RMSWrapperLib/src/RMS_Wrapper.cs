@@ -3,7 +3,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 
-namespace RMS_WrapperLib
+namespace RMS_Wrapper
 {
     public static class RMS_Wrapper
     {
@@ -578,7 +578,10 @@ namespace RMS_WrapperLib
 
         #endregion
     }
+}
 
+namespace RMS_WrapperLib
+{
     #region Enum Definition
     /// <summary>
     /// This is a managed status for server discovery. The mapping from return codes to members is

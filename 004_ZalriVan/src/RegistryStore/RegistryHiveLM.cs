@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Win32;
 
 namespace ZalriVan.RegistryStore
@@ -234,6 +235,7 @@ namespace ZalriVan.RegistryStore
 
                                     var rp = new RegistryProductLM(displayName) {
                                         Version = displayVersion,
+                                        VersionMajorMinor = string.Join(".", displayVersion.Split('.').Take(2)),
                                         ExePath = installLocation,
                                         UnInstallString = uninstallString
                                     };

@@ -8,7 +8,7 @@ namespace ZalriVan.RegistryStore
 	public enum eLicenseTypeReg
 	{
 		None,
-		Cloud,
+		Subscription,
 		Network,
 		Key
 	}
