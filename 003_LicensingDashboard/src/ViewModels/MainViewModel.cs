@@ -73,6 +73,10 @@ namespace LicensingDashboard.ViewModels
             _evtAgg = evtAgg;
             _wdwMgr = wdwMgr;
 
+            // The log window opens beside the main window and collects messages from now on.
+            _logVM = new LogViewModel();
+            _wdwMgr.ShowWindow(_logVM);
+
             evtAgg.Subscribe(this);
 
             // This one ProductView is shared by _regRMS and InstalledProductsVM, so both see the
@@ -197,7 +201,7 @@ namespace LicensingDashboard.ViewModels
                     if (lsr.Rqst.RqstType == eLicenseRqst.UpdateRMSserverList)
                         {
                         _evtAgg.BeginPublishOnUIThread(ScreenControl.ToRMS());
-                        List<ServerRMS> l = _regRMS.ServerList.Where(x => x.FeaturesObtained).ToList();
+                        List<ServerRMS> l = _regRMS.AllServers.Where(x => x.FeaturesObtained).ToList();
                         _regRMS.RaiseRegistryUpdated();
                         }
                     }

@@ -1,5 +1,5 @@
 using Caliburn.Micro;
-using LicensingDashboard.Helpers;
+using RMS_WrapperLib.Helpers;
 using ZalriVan;
 using System;
 using System.Collections.Generic;
@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using WCF_ServiceLib.LicensingDashboard;
 
 namespace LicensingDashboard.Models.LicenseService
 {
@@ -109,6 +110,37 @@ namespace LicensingDashboard.Models.LicenseService
             // already closed.
             Process.Start(psi);
             Process.GetCurrentProcess().Kill();
+        }
+
+        /// <summary>
+        /// Applies an update request through the licensing service's own implementation, the code
+        /// the pipe serves, and answers OK or UpdateFailed. Other requests (None, GoToFunction)
+        /// change nothing and answer null.
+        /// </summary>
+        public static LicenseServiceResponse ApplyToRegistry(LicensingDashboardRequest dr)
+        {
+            var svc = new RISALicenseDashboard();
+            bool ok;
+            switch (dr.DashboardOp)
+            {
+                case eDashboardOp.UpdServerList:
+                    ok = svc.UpdateRMSServerList(dr.ServerList);
+                    break;
+                case eDashboardOp.UpdLicenseType:
+                    ok = svc.UpdateLicenseType(dr.ProductName, MapLicenseType(dr.LicenseType1));
+                    break;
+                case eDashboardOp.UpdLicenseTypeList:
+                    ok = svc.UpdateLicenseTypeList(dr.ProductName, MapLicenseType(dr.LicenseType1),
+                        MapLicenseType(dr.LicenseType2), MapLicenseType(dr.LicenseType3));
+                    break;
+                default:
+                    return null;
+            }
+            return new LicenseServiceResponse(LicenseServiceRequest.TranslateLicenseDashboardRequest(dr), "LicenseServiceLocal.ApplyToRegistry")
+            {
+                Response = ok ? eLicenseResp.OK : eLicenseResp.UpdateFailed,
+                BoolResp = ok
+            };
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace LicensingDashboard.Models.LicenseService {
       public static LicenseServiceRequest TranslateLicenseDashboardRequest(LicensingDashboardRequest ldr) {
          switch (ldr.DashboardOp) {
          case eDashboardOp.UpdServerList:
-            return new LicenseServiceRequest(eLicenseRqst.UpdateRMSserverList, ldr.ServerList);
+            return new LicenseServiceRequest(eLicenseRqst.UpdateRMSserverList, (string)null) { RMSserverNamesList = ldr.ServerList };
          case eDashboardOp.UpdLicenseType:
             return new LicenseServiceRequest(ldr.ProductName, LicenseServiceLocal.MapLicenseType(ldr.LicenseType1));
          case eDashboardOp.UpdLicenseTypeList:

@@ -1,5 +1,4 @@
 using LicensingDashboard.Models.LicenseService;
-using ZalriVan.Juno;
 using System;
 using System.IO;
 using System.Linq;

@@ -35,12 +35,12 @@ namespace LicensingDashboard.Models.Product
             if (areMultpleLicenseTypesSupported)
             {
                 RawRegLTs.AddRange(
-                    rp.LicenseTypeList.Where(x => x != eLicenseTypeReg.NOT_USING_REGISTRY_LICENSE_TYPE));
+                    rp.LicenseTypeList.Where(x => x != eLicenseTypeReg.None));
 
                 // registry lic types
                 RegLTsAndDynKeys.AddRange(
                     rp.LicenseTypeList
-                        .Where(x => x != eLicenseTypeReg.NOT_USING_REGISTRY_LICENSE_TYPE)
+                        .Where(x => x != eLicenseTypeReg.None)
                         .Select(x => new LicenseTypeViewModel(_wdwMgr, _evtAgg, x, true)));
 
                 // if we get a USB key in the future, we'll put it at the beginning of the list
@@ -52,11 +52,11 @@ namespace LicensingDashboard.Models.Product
                 eLicenseTypeReg ltReg;
                 if (isSubscriptionOnly)
                 {
-                    ltReg = eLicenseTypeReg.SINGLE_SEAT;
+                    ltReg = eLicenseTypeReg.Subscription;
                 }
                 else
                 {
-                    if (eLicenseTypeReg.NOT_USING_REGISTRY_LICENSE_TYPE == rp.LicenseType)
+                    if (eLicenseTypeReg.None == rp.LicenseType)
                         return;
                     ltReg = rp.LicenseType;
                 }
@@ -78,12 +78,12 @@ namespace LicensingDashboard.Models.Product
             // for CAM/AMS where we getnmultiple lic types
             if (!isSingleLicType)
             {
-                RawRegLTs.AddRange(configuredLicTypes.Where(x => x != eLicenseTypeReg.NOT_USING_REGISTRY_LICENSE_TYPE));
+                RawRegLTs.AddRange(configuredLicTypes.Where(x => x != eLicenseTypeReg.None));
 
                 // registry lic types
                 RegLTsAndDynKeys.AddRange(
                     configuredLicTypes
-                        .Where(x => x != eLicenseTypeReg.NOT_USING_REGISTRY_LICENSE_TYPE)
+                        .Where(x => x != eLicenseTypeReg.None)
                         .Select(x => new LicenseTypeViewModel(_wdwMgr, _evtAgg, x, true)));
 
                 // if we get a USB key in the future, we'll put it at the beginning of the list
@@ -95,14 +95,14 @@ namespace LicensingDashboard.Models.Product
                 eLicenseTypeReg ltReg;
                 if (isSubscriptionOnly)
                 {
-                    ltReg = eLicenseTypeReg.SINGLE_SEAT;
+                    ltReg = eLicenseTypeReg.Subscription;
                 }
                 else
                 {
                     // Needs at least one entry when isSingleLicType is true and the product is not
                     // subscription-only, or indexing throws.
                     ltReg = configuredLicTypes[0];
-                    if (eLicenseTypeReg.NOT_USING_REGISTRY_LICENSE_TYPE == ltReg)
+                    if (eLicenseTypeReg.None == ltReg)
                         return;
                 }
 
@@ -132,7 +132,7 @@ namespace LicensingDashboard.Models.Product
         {
             var keyItem =
                 RegLTsAndDynKeys.FirstOrDefault(
-                    x => x.LicType == eLicenseTypeReg.LOCKED_DYN_LIC);
+                    x => x.LicType == eLicenseTypeReg.Key);
 
             if (keyItem == null)
                 return;
@@ -153,7 +153,7 @@ namespace LicensingDashboard.Models.Product
             var inuseItem =
                 RegLTsAndDynKeys.FirstOrDefault(x => x.IsInUse);
 
-            return inuseItem?.LicType ?? eLicenseTypeReg.NOT_USING_REGISTRY_LICENSE_TYPE;
+            return inuseItem?.LicType ?? eLicenseTypeReg.None;
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace LicensingDashboard.Models.Product
 
             // Passing NOT_USING_REGISTRY_LICENSE_TYPE only clears the current item, and returns
             // true only if something was in use before.
-            if(newLicTypeInUse == eLicenseTypeReg.NOT_USING_REGISTRY_LICENSE_TYPE)
+            if(newLicTypeInUse == eLicenseTypeReg.None)
                 return outBool;
 
             // search again for item specified by passed in arg
@@ -193,7 +193,7 @@ namespace LicensingDashboard.Models.Product
                 // so the key-first order holds.
                 ltItemType = new LicenseTypeViewModel(_wdwMgr, _evtAgg, newLicTypeInUse, fromRegistry:false);
 
-                if(newLicTypeInUse == eLicenseTypeReg.LOCKED_DYN_LIC)
+                if(newLicTypeInUse == eLicenseTypeReg.Key)
                     RegLTsAndDynKeys.Insert(0, ltItemType);
                 else
                     RegLTsAndDynKeys.Add(ltItemType);
@@ -218,13 +218,13 @@ namespace LicensingDashboard.Models.Product
                 if(keyList.IsEmpty)
                     return;
 
-                ltKey = new LicenseTypeViewModel(_wdwMgr, _evtAgg, eLicenseTypeReg.LOCKED_DYN_LIC, fromRegistry: false);
+                ltKey = new LicenseTypeViewModel(_wdwMgr, _evtAgg, eLicenseTypeReg.Key, fromRegistry: false);
                 RegLTsAndDynKeys.Insert(0, ltKey);
                 return;
             }
 
             // we have one or more registry entries, only one of which will be at position[0]
-            if(RegLTsAndDynKeys[0].LicType == eLicenseTypeReg.LOCKED_DYN_LIC)
+            if(RegLTsAndDynKeys[0].LicType == eLicenseTypeReg.Key)
             {
                 // get rid of the ltKey record ONLY if we know it is stale (the key value is 'empty'
                 // AND it doesn't come from the registry.
@@ -243,7 +243,7 @@ namespace LicensingDashboard.Models.Product
             if(keyList.IsEmpty)
                 return;
 
-            ltKey = new LicenseTypeViewModel(_wdwMgr, _evtAgg, eLicenseTypeReg.LOCKED_DYN_LIC, fromRegistry:false);
+            ltKey = new LicenseTypeViewModel(_wdwMgr, _evtAgg, eLicenseTypeReg.Key, fromRegistry:false);
             RegLTsAndDynKeys.Insert(0, ltKey);
         }
 
@@ -280,13 +280,13 @@ namespace LicensingDashboard.Models.Product
 
             // Put the key (RMS Extended/Enterprise Key) onto the front of the list
             // if it's plugged in
-            if(!newLicTypeList.Contains(eLicenseTypeReg.LOCKED_DYN_LIC))
+            if(!newLicTypeList.Contains(eLicenseTypeReg.Key))
             {
                 // A dynamic key entry carries over only while the key is plugged in and the
                 // registry does not list it itself; otherwise it is dropped.
                 var ltKey =
                     oldLicTypeList.FirstOrDefault(
-                        x => x.LicType == eLicenseTypeReg.LOCKED_DYN_LIC && isKeyPluggedIn);
+                        x => x.LicType == eLicenseTypeReg.Key && isKeyPluggedIn);
                 if(ltKey != null)
                 {
                     RegLTsAndDynKeys.Insert(0, ltKey);
@@ -322,22 +322,22 @@ namespace LicensingDashboard.Models.Product
             switch(slsLicType)
             {
                     case eSLSLicenseType.UNDEFINED:
-                    return eLicenseTypeReg.NOT_USING_REGISTRY_LICENSE_TYPE;
+                    return eLicenseTypeReg.None;
 
                     case eSLSLicenseType.SINGLE_SEAT_NETWORK:
-                    return eLicenseTypeReg.SINGLE_SEAT;
+                    return eLicenseTypeReg.Subscription;
 
                     case eSLSLicenseType.STAND_ALONE_ID:
-                    return eLicenseTypeReg.LOCKED_DYN_LIC;
+                    return eLicenseTypeReg.Key;
 
                     case eSLSLicenseType.ADVANCED_NETWORK_METERED_ID:
-                    return eLicenseTypeReg.METERED;
+                    return eLicenseTypeReg.Network;
 
                     case eSLSLicenseType.ADVANCED_NETWORK_SUBSCRIPTION_ID:
-                        return eLicenseTypeReg.METERED;
+                        return eLicenseTypeReg.Network;
 
                     case eSLSLicenseType.SINGLE_SEAT_ID:
-                        return eLicenseTypeReg.SINGLE_SEAT;
+                        return eLicenseTypeReg.Subscription;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(slsLicType), slsLicType, null);
             }

@@ -364,7 +364,7 @@ namespace LicensingDashboard.Models.Sentinel
             try
             {
                 // Requires an explicit ApplicationIndex; the constructor sets Unknown by default.
-                if (rqst.ApplicationIndex == eApplicationIndex.Unknown)
+                if (rqst.ApplicationIndex == eApplicationIndex.idUnknown)
                     throw new ArgumentException("ApplicationIndex wasn't specified");
                 var rv = (PKSTS)PKEY_Wrapper.PKEY_setKey(rqst.KeyID, (int)rqst.ApplicationIndex,
                    rqst.ApplVersion, (int)rqst.KeyType);

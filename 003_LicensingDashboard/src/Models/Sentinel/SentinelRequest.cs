@@ -29,7 +29,7 @@ namespace LicensingDashboard.Models.Sentinel
             if (rqst == eSentinelRqst.Unknown)
                 throw new System.ArgumentException();
             RqstType = rqst;
-            ApplicationIndex = eApplicationIndex.Unknown;
+            ApplicationIndex = eApplicationIndex.idUnknown;
         }
 
         public static SentinelRequest GetAllRMSservers()

@@ -4,13 +4,13 @@ using System.Reflection;
 
 namespace LicensingDashboard.ViewModels.Helpers
     {
-    public class Utility
+    public static class Utility
         {
         /// <summary>
         /// A lower value sorts first. Unlisted codes, including null, get 99 so they sort after all
         /// known products.
         /// </summary>
-        public static int DisplayOrder(string productAbbrev2)
+        public static int DisplayOrder(this string productAbbrev2)
             {
             switch (productAbbrev2)
                 {

@@ -14,7 +14,6 @@ using PropertyChanged;
 using ZalriVan;
 using RMS_WrapperLib.Helpers;
 using SLSLib;
-using SLSLib.DG;
 using static ClientProgramKeyLib.PKEY_Wrapper;
 
 namespace LicensingDashboard.ViewModels.InstalledProducts
@@ -199,8 +198,8 @@ namespace LicensingDashboard.ViewModels.InstalledProducts
             // Filtering works on a clone, so the key list in the response stays untouched for
             // other handlers.
             USBKeyList filtKeyList = resp.USBKeys.Clone();
-            filtKeyList.FilterKeys(PROT_TYPE.STANDALONE);
-            filtKeyList.FilterProducts(PROT_STS.OK);
+            filtKeyList.FilterKeys(PROT_TYPE.Standalone);
+            filtKeyList.FilterProducts(PROT_STS.Installed);
 
             var rmsServerList_es = new List<USBKey>();
             var rmsServerList_fl = new List<USBKey>();
@@ -244,7 +243,14 @@ namespace LicensingDashboard.ViewModels.InstalledProducts
                         if (p.AuthProductName == licResp.Rqst.ProductName) p.SetLicenseTypeInUse(licResp.LicenseType);
                         // Any product that is not running is set back to UNKNOWN, even one that
                         // matched just above.
-                        if (!p.IsRunning) p.SetLicenseTypeInUse(RegistryStore.eLicenseTypeReg.UNKNOWN);
+                        if (!p.IsRunning) p.SetLicenseTypeInUse(RegistryStore.eLicenseTypeReg.None);
+                    }
+                    break; }
+                case eLicenseRqst.UpdateLicenseType:
+                case eLicenseRqst.UpdateLicenseTypeList: {
+                    // Both request kinds carry the new types in LicTypeList.
+                    foreach (ProductViewModel p in ProductList) {
+                        if (p.AuthProductName == licResp.Rqst.ProductName) p.RegistryUpdated(licResp.Rqst.LicTypeList);
                     }
                     break; }
             }

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using Caliburn.Micro;
+using LicensingDashboard.Models.Product.Identity;
 using LicensingDashboard.Models.Requests;
 using LicensingDashboard.Models.Sentinel.RMS;
 using LicensingDashboard.ViewModels.InstalledProducts.Dialogs;
@@ -34,12 +35,12 @@ namespace LicensingDashboard.ViewModels.InstalledProducts
         private string _totalLicensesCount;
         private string _licensesInUseCount;
         private List<LicenseTypeKeyViewModel> _keyVMlist = new List<LicenseTypeKeyViewModel>();
-        public LicenseTypeViewModel(IWindowManager wdwMgr, IEventAggregator evtAgg, RegistryStore.eLicenseTypeReg licType, bool isFromRegistry)
+        public LicenseTypeViewModel(IWindowManager wdwMgr, IEventAggregator evtAgg, RegistryStore.eLicenseTypeReg licType, bool fromRegistry)
         {
             _evtAgg = evtAgg;
             _wdwMgr = wdwMgr;
             LicType = licType;
-            IsFromRegistry = isFromRegistry;
+            IsFromRegistry = fromRegistry;
             RMSserverList = new BindableCollection<ServerRMS>();
             // Starts as Unknown, so the view shows no licensed state until a caller sets one.
             SLSlicenseState = eSLSlicenseState.Unknown;
@@ -53,7 +54,7 @@ namespace LicensingDashboard.ViewModels.InstalledProducts
         public override string ToString()
         {
             // TMP_SUBS is shown as "Subscription". All other types show their enum name.
-            return LicType == RegistryStore.eLicenseTypeReg.TMP_SUBS ? "Subscription" : LicType.ToString();
+            return LicType == RegistryStore.eLicenseTypeReg.Subscription ? "Subscription" : LicType.ToString();
         }
 
         public bool IsInUse
@@ -225,7 +226,7 @@ namespace LicensingDashboard.ViewModels.InstalledProducts
 
             // The first non-null of p1, p2, p3 supplies the identity, so p1 wins over p2 and p2
             // over p3. If all three are null, p3 is dereferenced and throws.
-            string license = (p1 != null) ? p1.ProdIdent : (p2 != null) ? p2.ProdIdent : p3.ProdIdent;
+            ProductIdentity license = (p1 != null) ? p1.ProdIdent : (p2 != null) ? p2.ProdIdent : p3.ProdIdent;
             string product = (p1 != null) ? p1.DisplayProductName : (p2 != null) ? p2.DisplayProductName : p3.DisplayProductName;
             string version = (p1 != null) ? p1.Version2Str : (p2 != null) ? p2.Version2Str : p3.Version2Str;
 
@@ -327,7 +328,7 @@ namespace LicensingDashboard.ViewModels.InstalledProducts
             // Same resolution as in ShowKeyDetails: the first non-null product wins, and all-null
             // throws.
             string product = (p1 != null) ? p1.DisplayProductName : (p2 != null) ? p2.DisplayProductName : p3.DisplayProductName;
-            string prodIdent = (p1 != null) ? p1.ProdIdent : (p2 != null) ? p2.ProdIdent : p3.ProdIdent;
+            ProductIdentity prodIdent = (p1 != null) ? p1.ProdIdent : (p2 != null) ? p2.ProdIdent : p3.ProdIdent;
             string version = (p1 != null) ? p1.Version2Str : (p2 != null) ? p2.Version2Str : p3.Version2Str;
 
             // The server list is copied with ToList, so the popup sees a snapshot. Replacing

@@ -8,7 +8,6 @@ using LicensingDashboard.Models.Requests;
 using LicensingDashboard.Models.Sentinel;
 using LicensingDashboard.Models.Sentinel.USB;
 using LicensingDashboard.ViewModels.Key.Dialogs;
-using DALDEVANLicensing_WPF.Properties;
 
 namespace LicensingDashboard.ViewModels.Key
 {
@@ -120,16 +119,16 @@ namespace LicensingDashboard.ViewModels.Key
             var extendedData = SelectedKey.ExtendedDataFlag;
             switch (SelectedKey.KeyType)
             {
-                case PKEY_Wrapper.PROT_TYPE.NOT_SET:
+                case PKEY_Wrapper.PROT_TYPE.NotProgrammed:
                     // An unprogrammed key has no product data, so product rows are left in their
                     // cleared state.
                     KeyTypeStr = "NOT PROGRAMMED";
                     return;
-                case PKEY_Wrapper.PROT_TYPE.STANDALONE:
+                case PKEY_Wrapper.PROT_TYPE.Standalone:
                     // Mixed case marks keys with extended data; upper case marks keys without it.
                     KeyTypeStr = extendedData ? "Standalone" : "STANDALONE";
                     break;
-                case PKEY_Wrapper.PROT_TYPE.NETWORK:
+                case PKEY_Wrapper.PROT_TYPE.Network:
                     KeyTypeStr = extendedData ? "Network" : "NETWORK";
                     break;
             }
@@ -144,23 +143,23 @@ namespace LicensingDashboard.ViewModels.Key
                 prod.Clear(true);
                 switch (p.ProtectStatus)
                 {
-                    case PKEY_Wrapper.PROT_STATUS.UNINSTALLED:      //was installed but was then upgraded/uninstalled
+                    case PKEY_Wrapper.PROT_STS.UnInstalled:      //was installed but was then upgraded/uninstalled
                         prod.ProductVersion10 = p.ProductVersion10;
                         prod.ProductStatus = "UNINSTALLED " + prod.ProductVersionStr2;
                         break;
-                    case PKEY_Wrapper.PROT_STATUS.FREE:
+                    case PKEY_Wrapper.PROT_STS.NotInstalled:
                         prod.ProductStatus = "NOT INSTALLED";
                         break;
-                    case PKEY_Wrapper.PROT_STATUS.FULL_PROT:
+                    case PKEY_Wrapper.PROT_STS.Installed:
                         prod.IsInstalled = true;
                         switch (SelectedKey.KeyType)
                         {
-                            case PKEY_Wrapper.PROT_TYPE.STANDALONE:
+                            case PKEY_Wrapper.PROT_TYPE.Standalone:
                                 prod.ProductVersion10 = p.ProductVersion10;
                                 // A null version string is shown as empty text.
                                 prod.ProductStatus = prod.ProductVersionStr2 ?? "";
                                 break;
-                            case PKEY_Wrapper.PROT_TYPE.NETWORK:
+                            case PKEY_Wrapper.PROT_TYPE.Network:
                                 // Network keys show no version, only that the product is
                                 // authorized.
                                 prod.ProductStatus = "AUTHORIZED";

@@ -9,7 +9,6 @@ using LicensingDashboard.Models.Sentinel.RMS;
 using LicensingDashboard.ViewModels.Helpers;
 using LicensingDashboard.ViewModels.RMS.Dialogs;
 
-using Globals = LicensingDashboard.Models.Globals;
 using RMS_WrapperLib;
 using RMS_WrapperLib.Helpers;
 

@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.Linq;
 using Caliburn.Micro;
-using LicensingDashboard.Helpers;
 using LicensingDashboard.Models.Requests;
 using LicensingDashboard.Models.Sentinel;
 using LicensingDashboard.Models.Sentinel.USB;

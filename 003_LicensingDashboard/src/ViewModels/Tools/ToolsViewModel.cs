@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using Caliburn.Micro;
-using LicensingDashboard.Helpers;
+using RMS_WrapperLib.Helpers;
 using LicensingDashboard.Models.Log;
 using LicensingDashboard.Models.Requests;
 using LicensingDashboard.Models.Sentinel;

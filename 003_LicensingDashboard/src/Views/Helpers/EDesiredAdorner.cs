@@ -2,5 +2,5 @@ namespace LicensingDashboard.Views.Helpers {
    /// <summary>
    /// How much a view is dimmed under an overlay.
    /// </summary>
-   public enum eDesiredAdorner { None, SemiDim, Dark }
+   public enum eDesiredAdorner { None, Lite, Dim, SemiDim, Dark }
 }

@@ -1,4 +1,7 @@
+using System.Windows;
 using System.Windows.Controls;
+using LicensingDashboard.Models.Sentinel.USB;
+using LicensingDashboard.ViewModels.Key;
 
 namespace LicensingDashboard.Views.Key
 {
@@ -11,6 +14,20 @@ namespace LicensingDashboard.Views.Key
         {
             // Controls are bound by name to the view model through Caliburn.Micro conventions.
             InitializeComponent();
+        }
+
+        // Conventions don't reach inside the product rows, so their buttons hand their row to the
+        // view model here.
+        private void BtnRemove_OnClick(object sender, RoutedEventArgs e)
+        {
+            KeyViewModel vm = (this.DataContext as KeyViewModel);
+            vm?.Remove((USBProduct)((FrameworkElement)sender).DataContext);
+        }
+
+        private void BtnUpgrade_OnClick(object sender, RoutedEventArgs e)
+        {
+            KeyViewModel vm = (this.DataContext as KeyViewModel);
+            vm?.Upgrade((USBProduct)((FrameworkElement)sender).DataContext);
         }
     }
 }

@@ -4,7 +4,7 @@ using LicensingDashboard.ViewModels.InstalledProducts;
 using SLSLib;
 using System.Collections.Generic;
 
-using LicensingDashboard.Helpers;
+using RMS_WrapperLib.Helpers;
 
 namespace LicensingDashboard.Models.Product.Auth
 {

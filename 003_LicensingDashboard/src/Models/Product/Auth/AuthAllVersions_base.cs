@@ -5,7 +5,7 @@ using SLSLib;
 using System.Collections.Generic;
 using System.Linq;
 
-using LicensingDashboard.Helpers;
+using RMS_WrapperLib.Helpers;
 
 namespace LicensingDashboard.Models.Product.Auth
 {

@@ -1,6 +1,6 @@
 using ZalriVan;
 
-using static ZalriVan.RegistryStore;
+using ZalriVan.RegistryStore;
 
 namespace LicensingDashboard.Models.Product.Auth
 {
@@ -27,10 +27,10 @@ namespace LicensingDashboard.Models.Product.Auth
             // SLS needs no extra data, so it sets neither field.
             switch (authType)
             {
-                case eLicenseTypeReg.RMS:
+                case eLicenseTypeReg.Network:
                     this.ServerName = serverName;
                     break;
-                case eLicenseTypeReg.USB:
+                case eLicenseTypeReg.Key:
                     KeyID = keyIdent;
                     break;
             }
@@ -38,17 +38,17 @@ namespace LicensingDashboard.Models.Product.Auth
 
         public static AuthDetail CreateKeyAuth(uint keyID)
         {
-            return new AuthDetail(eLicenseTypeReg.USB, keyID, null);
+            return new AuthDetail(eLicenseTypeReg.Key, keyID, null);
         }
 
         public static AuthDetail CreateSLSauth()
         {
-            return new AuthDetail(eLicenseTypeReg.SLS, 0, null);
+            return new AuthDetail(eLicenseTypeReg.Subscription, 0, null);
         }
 
         public static AuthDetail CreateRMSauth(string serverName)
         {
-            return new AuthDetail(eLicenseTypeReg.RMS, 0, serverName);
+            return new AuthDetail(eLicenseTypeReg.Network, 0, serverName);
         }
     }
 }

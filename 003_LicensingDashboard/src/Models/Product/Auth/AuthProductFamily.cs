@@ -46,10 +46,10 @@ namespace LicensingDashboard.Models.Product.Auth
         public void AddKey(int prodNdx, uint keyId)
         {
             List<AuthDetail> list;
-            if (!_authDicts[prodNdx].TryGetValue(RegistryStore.eLicenseTypeReg.USB, out list))
+            if (!_authDicts[prodNdx].TryGetValue(RegistryStore.eLicenseTypeReg.Key, out list))
             {
                 list = new List<AuthDetail>();
-                _authDicts[prodNdx].Add(RegistryStore.eLicenseTypeReg.USB, list);
+                _authDicts[prodNdx].Add(RegistryStore.eLicenseTypeReg.Key, list);
             }
 
             list.Add(AuthDetail.CreateKeyAuth(keyId));
@@ -57,16 +57,16 @@ namespace LicensingDashboard.Models.Product.Auth
 
         public void RemAllKeys(int prodNdx)
         {
-            _authDicts[prodNdx].Remove(RegistryStore.eLicenseTypeReg.USB);
+            _authDicts[prodNdx].Remove(RegistryStore.eLicenseTypeReg.Key);
         }
 
         public void AddRMS(int prodNdx, string serverName)
         {
             List<AuthDetail> list;
-            if (!_authDicts[prodNdx].TryGetValue(RegistryStore.eLicenseTypeReg.RMS, out list))
+            if (!_authDicts[prodNdx].TryGetValue(RegistryStore.eLicenseTypeReg.Network, out list))
             {
                 list = new List<AuthDetail>();
-                _authDicts[prodNdx].Add(RegistryStore.eLicenseTypeReg.RMS, list);
+                _authDicts[prodNdx].Add(RegistryStore.eLicenseTypeReg.Network, list);
             }
 
             list.Add(AuthDetail.CreateRMSauth(serverName));
@@ -74,7 +74,7 @@ namespace LicensingDashboard.Models.Product.Auth
 
         public void RemAllRMS(int prodNdx)
         {
-            _authDicts[prodNdx].Remove(RegistryStore.eLicenseTypeReg.RMS);
+            _authDicts[prodNdx].Remove(RegistryStore.eLicenseTypeReg.Network);
         }
 
         /// <summary>
@@ -83,16 +83,16 @@ namespace LicensingDashboard.Models.Product.Auth
         public void AddSLS(int prodNdx)
         {
             List<AuthDetail> list;
-            if (_authDicts[prodNdx].TryGetValue(RegistryStore.eLicenseTypeReg.SLS, out list))
+            if (_authDicts[prodNdx].TryGetValue(RegistryStore.eLicenseTypeReg.Subscription, out list))
                 return;
 
             list = new List<AuthDetail>() { AuthDetail.CreateSLSauth() };
-            _authDicts[prodNdx].Add(RegistryStore.eLicenseTypeReg.SLS, list); 
+            _authDicts[prodNdx].Add(RegistryStore.eLicenseTypeReg.Subscription, list); 
         }
 
         public void RemSLS(int prodNdx)
         {
-            _authDicts[prodNdx].Remove(RegistryStore.eLicenseTypeReg.SLS);
+            _authDicts[prodNdx].Remove(RegistryStore.eLicenseTypeReg.Subscription);
         }
     }
 }

@@ -221,7 +221,7 @@ namespace LicensingDashboard.Models.Sentinel.RMS
         /// </summary>
         public void SetFeatures(RMSServerFeatures rmsFeats)
         {
-            if (rmsFeats.SetServerStatus != eSetServerStatus.OK)
+            if (rmsFeats.SetServerStatus != eSetServerStatus.Success)
             {
                 FeatureState     = eFeatureState.Error;
                 GetFeaturesError = rmsFeats.SetServerStatus.ToString();
@@ -230,7 +230,7 @@ namespace LicensingDashboard.Models.Sentinel.RMS
 
                 return;
             }
-            if (rmsFeats.GetFeaturesStatus != eGetFeaturesStatus.OK)
+            if (rmsFeats.GetFeaturesStatus != eGetFeaturesStatus.Success)
             {
                 FeatureState     = eFeatureState.Error;
                 GetFeaturesError = rmsFeats.GetFeaturesStatus.ToString();

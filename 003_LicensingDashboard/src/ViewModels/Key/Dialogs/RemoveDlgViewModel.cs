@@ -3,7 +3,6 @@ using Caliburn.Micro;
 using ClientProgramKeyLib;
 using LicensingDashboard.Models.Sentinel;
 using LicensingDashboard.Models.Sentinel.USB;
-using DALDEVANLicensing_WPF.Properties;
 
 namespace LicensingDashboard.ViewModels.Key.Dialogs
 {
@@ -79,7 +78,7 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
 
         private void passwordDecrypted(SentinelResponse resp)
         {
-            if (resp.Status != PKEY_Wrapper.PKSTS.OKAY_KEY_PRESENT)
+            if (resp.Status != PKEY_Wrapper.PKSTS.Success)
             {
                 ErrorMsg = "No Sentinel Key found. Please connect the Sentinel key.";
                 return;
@@ -104,22 +103,22 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
         {
             switch (resp.Status)
             {
-                case PKEY_Wrapper.PKSTS.OKAY_KEY_PRESENT:
+                case PKEY_Wrapper.PKSTS.Success:
                     // Updated must be set before BtnClose so DialogClosed and the caller both see
                     // success.
                     Updated = true;
                     BtnClose();
                     break;
-                case PKEY_Wrapper.PKSTS.NO_KEY_PRESENT:
+                case PKEY_Wrapper.PKSTS.MissingKeyOrDriver:
                     ErrorMsg = "No Sentinel Key found. Please connect the Sentinel key.";
                     break;
-                case  PKEY_Wrapper.PKSTS.NOT_IN_DOT_RUS_FILE:
+                case  PKEY_Wrapper.PKSTS.AppAlreadyUnInstalled:
                     ErrorMsg = "Unable to uninstall product which has already been uninstalled." + Environment.NewLine + _contactDALDEVAN;
                     break;
-                case PKEY_Wrapper.PKSTS.INVALID_UNINSTALL_VERSION:
+                case PKEY_Wrapper.PKSTS.VersionsDiffer:
                     ErrorMsg = "Unable to uninstall product. Currently installed version differs from Uninstall version." + Environment.NewLine + _contactDALDEVAN;
                     break;
-                case PKEY_Wrapper.PKSTS.CONFLICT_INSTALL:
+                case PKEY_Wrapper.PKSTS.AppNotInstalled:
                     ErrorMsg = "Unable to uninstall a product which is not installed." + Environment.NewLine + _contactDALDEVAN;
                     break;
             }

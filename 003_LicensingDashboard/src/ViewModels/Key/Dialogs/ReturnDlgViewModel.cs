@@ -4,7 +4,6 @@ using Caliburn.Micro;
 using ClientProgramKeyLib;
 using LicensingDashboard.Models.Sentinel;
 using LicensingDashboard.Models.Sentinel.USB;
-using DALDEVANLicensing_WPF.Properties;
 
 namespace LicensingDashboard.ViewModels.Key.Dialogs
 {
@@ -37,7 +36,7 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
         public override void SentinelOpComplete(SentinelResponse resp)
         {
             // A reply without a key present leaves the return code unchanged and shows no error.
-            if (resp.Status != PKEY_Wrapper.PKSTS.OKAY_KEY_PRESENT)
+            if (resp.Status != PKEY_Wrapper.PKSTS.Success)
                 return;
 
             ReturnCode = PKEY_Wrapper.FormatRawRUS(new StringBuilder(resp.ReturnCode));

@@ -32,7 +32,7 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
 
             DialogTitle = "Upgrade Key for " + _prod.ProductName;
 
-            var newList = new [] { new KeyUpgradeType(PROT_TYPE.STANDALONE), new KeyUpgradeType(PROT_TYPE.NETWORK)};
+            var newList = new [] { new KeyUpgradeType(PROT_TYPE.Standalone), new KeyUpgradeType(PROT_TYPE.Network)};
             KeyUpgradeTypes = new BindableCollection<KeyUpgradeType>(newList);
             // Preselects the entry matching the key's current type, so the dialog opens with no
             // flip pending. With a key type outside these two the result is null, and the setter
@@ -52,7 +52,7 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
                 // DoOperation reads this flag to pick the flip protect type.
                 _flipKeyType = value.KeyType != _inpKeyType;
                 if (_flipKeyType) {
-                    string s1 = _inpKeyType == PROT_TYPE.STANDALONE
+                    string s1 = _inpKeyType == PROT_TYPE.Standalone
                                                    ? "Changing Key Type from STANDALONE to NETWORK"
                                                    : "Changing Key Type from NETWORK to STANDALONE";
                     string s2 = ".{0}{0}When you hit Upgrade,{0} ALL AUTHORIZED PROGRAMS will be CLEARED."
@@ -73,8 +73,8 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
 
             if (_flipKeyType) {
                 switch (_inpKeyType) {
-                    case PROT_TYPE.STANDALONE: { _operationProtectType = PROT_TYPE.NETWORK_FLIP; break; }
-                    case PROT_TYPE.NETWORK:    { _operationProtectType = PROT_TYPE.STANDALONE_FLIP; break; }
+                    case PROT_TYPE.Standalone: { _operationProtectType = PROT_TYPE.ReprogramToNetwork; break; }
+                    case PROT_TYPE.Network:    { _operationProtectType = PROT_TYPE.ReprogramToStandalone; break; }
                 }
             }
 
@@ -124,7 +124,7 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
         {
             // A failed status is shown as a missing key; an OK status with version 0 means the
             // password did not decrypt to a valid version.
-            if(resp.Status != PKSTS.OK) ErrorMsg = "No Sentinel Key found. Please connect the Sentinel key.";
+            if(resp.Status != PKSTS.Success) ErrorMsg = "No Sentinel Key found. Please connect the Sentinel key.";
             else if (resp.ApplVersion == 0) ErrorMsg = "Invalid Password.";
             else
             {
@@ -133,10 +133,10 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
 
                 // DaldevanFoundation needs two writes: DaldevanFoundation2 first, then the product's
                 // own index through updateKey.
-                if(_prod.ApplicationIndex == eApplicationIndex.DaldevanFoundation)
+                if(_prod.ApplicationIndex == eApplicationIndex.idDALDEVANFoundation)
                 {
                     _upgradeOp = eInSentinelOp.UpdateKeyES;
-                    App.Sentinel.AddRequest(SentinelRequest.SetKey(_prod, eApplicationIndex.DaldevanFoundation2, _operationApplVersion, _keyID, _operationProtectType));
+                    App.Sentinel.AddRequest(SentinelRequest.SetKey(_prod, eApplicationIndex.idADAPT_Builder_Foundation, _operationApplVersion, _keyID, _operationProtectType));
                 } else updateKey();
             }
         }
@@ -151,22 +151,22 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
             // Statuses not listed leave ErrorMsg unchanged and the dialog open.
             switch(resp.Status)
             {
-                case PKSTS.DONGLE_MODIFICATION_FAILURE: 
+                case PKSTS.UnInstalledUpgradeVer: 
                 {
                     ErrorMsg = "Unable to update Sentinel key." + Environment.NewLine + "Only upgrades to program versions greater than the uninstalled version are allowed." + Environment.NewLine + _contactDALDEVAN;
                     break;
                 }
-                case PKSTS.PROGRAM_MATCHING_ERROR: 
+                case PKSTS.CurVer_GT_UpgradeVer: 
                 {
                     ErrorMsg = "Unable to update Sentinel key." + Environment.NewLine + "The currently authorized program version exceeds the upgrade version.";
                     break;
                 }
-                case PKSTS.NO_DONGLE_FOUND:
+                case PKSTS.MissingKeyOrDriver:
                 {
                     ErrorMsg = "No Sentinel Key found. Please connect the Sentinel key.";
                     break;
                 }
-                case PKSTS.OK: 
+                case PKSTS.Success: 
                 {
                     // Updated is set before closing, so it is already true when the close runs.
                     Updated = true; BtnClose(); 

@@ -3,7 +3,6 @@ using Caliburn.Micro;
 using LicensingDashboard.Models.Requests;
 using LicensingDashboard.Models.Sentinel.RMS;
 
-using Globals = LicensingDashboard.Models.Globals;
 
 namespace LicensingDashboard.ViewModels.RMS.Dialogs
 {

@@ -2,12 +2,10 @@ using System.Linq;
 using LicensingDashboard.Models.Sentinel;
 using LicensingDashboard.Models.Sentinel.RMS;
 using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using System;
 using System.Windows;
 using Caliburn.Micro;
 using ClientProgramKeyLib;
-using DALDEVANLicensing_WPF.Properties;
 using RMS_WrapperLib;
 
 namespace LicensingDashboard.ViewModels.RMS.Dialogs

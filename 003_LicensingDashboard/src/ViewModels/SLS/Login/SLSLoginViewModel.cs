@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Caliburn.Micro;
 using MahApps.Metro.Controls;
 
-using Globals = LicensingDashboard.Models.Globals;
 using SLSLib;
 
 namespace LicensingDashboard.ViewModels.SLS.Login

@@ -9,7 +9,7 @@ namespace LicensingDashboard.Views.Key.Dialogs
     {
         public RemoveDlgView()
         {
-            // BtnClose, DoOperation and txRUSpassword bind by name to the view model.
+            // BtnClose, DoOperation and RUSPassword bind by name to the view model.
             InitializeComponent();
         }
     }

@@ -1,4 +1,4 @@
-using LicensingDashboard.Helpers;
+using RMS_WrapperLib.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,5 +1,5 @@
 using Caliburn.Micro;
-using LicensingDashboard.Helpers;
+using RMS_WrapperLib.Helpers;
 using LicensingDashboard.Models.Product;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,7 @@ namespace LicensingDashboard.Models.Sentinel.RMS.ProductTree
         public ProductRMS(string productName)
         {
             ProductName        = productName;
-            ProductAbbrev2     = Identity.AllProducts.GetProductFromName(productName)?.Abbrev2 ?? string.Empty;
+            ProductAbbrev2     = LicensingDashboard.Models.Product.Identity.AllProducts.GetProductFromName(productName)?.Abbrev2 ?? string.Empty;
             VersionList        = new BindableCollection<ProductVersionRMS>();
         }
 

@@ -1,5 +1,5 @@
 using Caliburn.Micro;
-using LicensingDashboard.Helpers;
+using RMS_WrapperLib.Helpers;
 using LicensingDashboard.ViewModels.Helpers;
 using System;
 

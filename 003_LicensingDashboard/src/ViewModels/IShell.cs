@@ -1,0 +1,9 @@
+namespace LicensingDashboard.ViewModels
+{
+    /// <summary>
+    /// MEF export contract of the screen view models.
+    /// </summary>
+    public interface IShell
+    {
+    }
+}
