@@ -1,6 +1,7 @@
 using LicensingDashboard.Models.LicenseService;
 using LicensingDashboard.Models.Product.Identity;
 using LicensingDashboard.Models.Sentinel.RMS;
+using LicensingDashboard.Models.Sentinel.USB;
 using Microsoft.Win32;
 using System;
 using System.Linq;
@@ -125,6 +126,20 @@ namespace Tests
 
             servers.RefreshFromRegistry(new ServerSettings { Host = null, QueryList = "" });
             Assert.Empty(servers.AllServers);
+        }
+    }
+
+    public class USBProductTests
+    {
+        [Fact]
+        public void AClearedRowShowsItsVersionAgainWhenRefreshedWithTheSameVersion()
+        {
+            var product = new USBProduct(ClientProgramKeyLib.eApplicationIndex.idDALDEVAN3D, "DALDEVAN-3D") { ProductVersion10 = 201 };
+            Assert.Equal("20.1", product.ProductVersionStr2);
+            product.Clear(true);
+            Assert.Equal("", product.ProductVersionStr2);
+            product.ProductVersion10 = 201;
+            Assert.Equal("20.1", product.ProductVersionStr2);
         }
     }
 }

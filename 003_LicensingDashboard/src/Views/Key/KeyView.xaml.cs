@@ -16,6 +16,15 @@ namespace LicensingDashboard.Views.Key
             InitializeComponent();
         }
 
+        // The view model owns the selection: replacing KeyList clears the ListBox's selection,
+        // which must not reach SelectedKey, so only a newly selected key is handed on.
+        private void KeyList_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            KeyViewModel vm = (this.DataContext as KeyViewModel);
+            if (vm != null && e.AddedItems.Count > 0)
+                vm.SelectedKey = (USBKey)e.AddedItems[0];
+        }
+
         // Conventions don't reach inside the product rows, so their buttons hand their row to the
         // view model here.
         private void BtnRemove_OnClick(object sender, RoutedEventArgs e)

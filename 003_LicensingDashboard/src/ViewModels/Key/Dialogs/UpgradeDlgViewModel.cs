@@ -99,8 +99,9 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
                         passwordDecrypted(resp);
                     break; }
 
-                // Reached only after the extra DaldevanFoundation2 write for a DaldevanFoundation
-                // product; that response is not checked, and the product's own key write follows.
+                // Reached only after the first write for a DaldevanFoundation product (its
+                // DaldevanFoundation2 slot is the product's own index, as the key has no second
+                // Foundation slot); that response is not checked, and the second write follows.
                 case eInSentinelOp.UpdateKeyES: {
                         updateKey();
                         break;
@@ -132,11 +133,12 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
                 _operationApplVersion = resp.ApplVersion;
 
                 // DaldevanFoundation needs two writes: DaldevanFoundation2 first, then the product's
-                // own index through updateKey.
+                // own index through updateKey. The key has no second Foundation slot, so both write
+                // the product's own index and nothing the password did not unlock.
                 if(_prod.ApplicationIndex == eApplicationIndex.idDALDEVANFoundation)
                 {
                     _upgradeOp = eInSentinelOp.UpdateKeyES;
-                    App.Sentinel.AddRequest(SentinelRequest.SetKey(_prod, eApplicationIndex.idADAPT_Builder_Foundation, _operationApplVersion, _keyID, _operationProtectType));
+                    App.Sentinel.AddRequest(SentinelRequest.SetKey(_prod, eApplicationIndex.idDALDEVANFoundation, _operationApplVersion, _keyID, _operationProtectType));
                 } else updateKey();
             }
         }
