@@ -113,6 +113,8 @@ namespace LicensingDashboard.ViewModels
             DesiredAdorner = eDesiredAdorner.Dark;
 
             App.Sentinel.AddRequest(SentinelRequest.GetUSBKeys(), loc(".ctor", 82));
+            // The last-used RMS server is asked for its licences once, for the Network rows.
+            _regRMS.EnqGetMostRecentUsedServerFeatures();
 
             InstalledProductsVM.FinishInit();
 
