@@ -41,5 +41,16 @@ namespace LicensingDashboard.Properties
             get { return ((bool)(this["UseLicensingService"])); }
             set { this["UseLicensingService"] = value; }
         }
+
+        /// <summary>
+        /// The folder address the update check reads "&lt;code&gt;updates.ini" from.
+        /// </summary>
+        [UserScopedSetting()]
+        [DefaultSettingValue("https://www.updates.example/downloads/inifiles/")]
+        public string UpdatesSite
+        {
+            get { return ((string)(this["UpdatesSite"])); }
+            set { this["UpdatesSite"] = value; }
+        }
     }
 }

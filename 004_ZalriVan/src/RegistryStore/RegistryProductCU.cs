@@ -25,7 +25,7 @@ namespace ZalriVan.RegistryStore
                     RegistryKey productRegKey = daldevanRegKey.OpenSubKey(Name, true);
                     if (productRegKey != null)
                     {
-                        // Stores the enum name, e.g. "Cloud".
+                        // Stores the enum name, e.g. "Subscription".
                         productRegKey.SetValue("License Type", newLicType.ToString("G"));
                         productRegKey.Close();
                     }
@@ -52,7 +52,7 @@ namespace ZalriVan.RegistryStore
                     RegistryKey productRegKey = daldevanRegKey.OpenSubKey(Name, true);
                     if (productRegKey != null)
                     {
-                        // Stored as comma-joined enum names, e.g. "Cloud,Key", which matches the
+                        // Stored as comma-joined enum names, e.g. "Subscription,Key", which matches the
                         // comma split used when reading.
                         IEnumerable<string> newList = newLicTypeList.Select(x => x.ToString("G"));
                         productRegKey.SetValue("License Type List", string.Join(",", newList));

@@ -87,7 +87,7 @@ namespace LicensingDashboard.Models.UpdateService
             using (var webClient = new WebClient())
             {
                 // For product code "FL" the file is ".../FLupdates.ini".
-                var updatesSite = "https://www.updates.example/downloads/inifiles/" + productCode + "updates.ini";
+                var updatesSite = Properties.Settings.Default.UpdatesSite + productCode + "updates.ini";
                 try
                 {
                     using (var memstrm = new MemoryStream(webClient.DownloadData(updatesSite)))

@@ -74,7 +74,6 @@ namespace LicensingDashboard.ViewModels.InstalledProducts
 
         public bool UpdateInfoObtained { get; private set; }
         public string UpdateVersionStr { get; private set; }
-        public string UpdateUrl { get; private set; }
         #endregion
 
         public void SetLicenseTypeInUse(eLicenseTypeReg licType)
@@ -124,8 +123,8 @@ namespace LicensingDashboard.ViewModels.InstalledProducts
 
         public void SetUpdateInfo(UpdateServiceResponse resp)
         {
-            UpdateInfoObtained = resp.IsSuccess; UpdateVersionStr = resp.UpdateVersionStr; UpdateUrl = resp.UpdateUrl;
-            NotifyOfPropertyChange(()=>UpdateInfoObtained); NotifyOfPropertyChange(()=>UpdateVersionStr); NotifyOfPropertyChange(()=>UpdateUrl);
+            UpdateInfoObtained = resp.IsSuccess; UpdateVersionStr = resp.UpdateVersionStr;
+            NotifyOfPropertyChange(()=>UpdateInfoObtained); NotifyOfPropertyChange(()=>UpdateVersionStr);
         }
 
         /// <summary>
