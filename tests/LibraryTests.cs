@@ -35,10 +35,11 @@ namespace Tests
             uninstallEntry("DALDEVAN Technologies", "proda Network Server", "21.0.5", "\"C:\\A\\setup.exe\" /u");
             uninstallEntry("Someone Else", "Other", "1.0");
             Registry.LocalMachine.CreateSubKey(Reg.Uninstall + @"\NotAGuid").SetValue("Publisher", "DALDEVAN");
+            Registry.LocalMachine.CreateSubKey($@"SOFTWARE\{Reg.Root}\prodc\2.0").Close();
 
             var pv = new ProductView();
 
-            Assert.Equal(new[] { "proda", "prodb", "proda Network Server" }, pv.ProductsList.Select(x => x.Name).OrderBy(x => x == "proda Network Server").ThenBy(x => x));
+            Assert.Equal(new[] { "proda", "prodb", "prodc", "proda Network Server" }, pv.ProductsList.Select(x => x.Name).OrderBy(x => x == "proda Network Server").ThenBy(x => x));
             var a = pv.GetProductAnyVersion("proda");
             Assert.True(a.IsInstalled && a.HasProductLM && a.HasProductCU && a.IsCore15);
             Assert.Equal("21.0", a.VersionMajorMinor);
@@ -48,6 +49,14 @@ namespace Tests
             Assert.Equal("\"C:\\A\\setup.exe\"", server.UnInstallExe);
             Assert.Equal("/u", server.UnInstallArgList);
             Assert.Equal(1, pv.IsProductInstalled("proda Network Server"));
+            // A version that was never installed has no InstallGUID, so no uninstall entry.
+            Assert.Null(pv.GetProductAnyVersion("prodc").ProductLM.UnInstallString);
+
+            // A 32-bit system has no WOW6432Node uninstall key: only the hives' products are listed.
+            Registry.LocalMachine.DeleteSubKeyTree(Reg.Uninstall);
+            pv = new ProductView();
+            Assert.Equal(new[] { "proda", "prodb", "prodc" }, pv.ProductsList.Select(x => x.Name).OrderBy(x => x));
+            Assert.Null(pv.GetProductAnyVersion("proda").UnInstallExe);
         }
 
         [Fact]
@@ -84,6 +93,11 @@ namespace Tests
             Assert.Throws<ApplicationException>(() => pv.UpdateLicenseTypeList3("proda", eLicenseTypeReg.Key, eLicenseTypeReg.Key, eLicenseTypeReg.None));
             Assert.Throws<ApplicationException>(() => pv.Update_LS_QueryList("a~a"));
             Assert.Equal("Network,Key", Registry.LocalMachine.OpenSubKey($@"SOFTWARE\{Reg.Root}\proda").GetValue("License Type List"));
+
+            var reg = new RegistryDALDEVAN();
+            reg.DeleteRISArootKeys();
+            Assert.False(reg.HiveCU.HasRISArootKey || reg.HiveLM.HasRISArootKey);
+            reg.DeleteRISArootKeys();
         }
     }
 

@@ -57,12 +57,12 @@ namespace ZalriVan.RegistryStore
 
             if (string.IsNullOrEmpty(qryString)) return;
 
-            // Splits on both separators and keeps whichever gives more items, so "a~b" and "a,b"
-            // both give two entries.
+            // Splits on both separators and keeps whichever gives more items, the tilde on a tie,
+            // so "a~b" and "a,b" both give two entries and "a,b~c" gives "a,b" and "c".
             string[] q1 = qryString.Split(new string[] { RegistryDALDEVAN.QueryListSeparator }, StringSplitOptions.None);
             string[] q2 = qryString.Split(',');
 
-            string[] items = q1.Length > q2.Length ? q1 : q2;
+            string[] items = q1.Length >= q2.Length ? q1 : q2;
 
             this.LS_Query_List.AddRange(items);
         }

@@ -115,7 +115,7 @@ namespace ZalriVan.RegistryStore
             using (RegistryKey hkcu = Microsoft.Win32.Registry.CurrentUser) {
                 using (RegistryKey Software = hkcu.OpenSubKey(SoftwareKeyName, true)) {
                     if (Software != null) {
-                        Software.DeleteSubKeyTree(RISArootKeyName);
+                        Software.DeleteSubKeyTree(RISArootKeyName, false);
                         Software.Close();
                     }
                 }

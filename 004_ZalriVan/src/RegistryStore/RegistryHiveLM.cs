@@ -56,20 +56,21 @@ namespace ZalriVan.RegistryStore
                     switch (level) {
                     //read DALDEVANSoftware
                     case 0:
-                        // "Default" is skipped as a product, so it never becomes _productKeys.
+                        // "Default" is skipped as a product, so it never becomes _productKeys, and
+                        // its subkeys are not read as product versions.
                         if (subSubKeyName == "Default") {
                             o = subSubKey.GetValue("LS Host", null);
                             if (o != null) LS_Host = o.ToString();
                             o = subSubKey.GetValue("LS Query List", null);
                             unpackTo_LS_Query_List(o);
+                            continue;
                         }
                         else _productKeys = new Tuple<RegistryKey, RegistryKey>(subKey, subSubKey);
                         break;
 
                     //read RISAXXXX
                     case 1:
-                        // Relies on level 0 having set _productKeys for this branch. Under
-                        // "Default" it holds the previous product's keys or is still null.
+                        // Relies on level 0 having set _productKeys for this branch.
                         curProduct = new RegistryProductLM(_productKeys.Item1, _productKeys.Item2);
                         RegistryProductList.Add(curProduct);
 
@@ -130,7 +131,7 @@ namespace ZalriVan.RegistryStore
             using (RegistryKey hklm = Microsoft.Win32.Registry.LocalMachine) {
                 using (RegistryKey Software = hklm.OpenSubKey(SoftwareKeyName, true)) {
                     if (Software != null) {
-                        Software.DeleteSubKeyTree(RISArootKeyName);
+                        Software.DeleteSubKeyTree(RISArootKeyName, false);
                         Software.Close();
                     }
                 }
@@ -211,9 +212,9 @@ namespace ZalriVan.RegistryStore
             var list = new List<RegistryProductLM>();
 
             using (var hklm = Microsoft.Win32.Registry.LocalMachine) {
-                // GetSubKeyNames on the next line assumes this key exists; there is no null check
-                // here.
+                // A 32-bit system has no WOW6432Node key, and so no products listed there.
                 using (var Software = hklm.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall")) {
+                    if (Software == null) return list;
                     var subKeys = Software.GetSubKeyNames();
                     foreach (var subKey in subKeys) {
                         Guid g;

@@ -107,7 +107,7 @@ namespace ZalriVan.RegistryStore
 
         /// <summary>
         /// Reads the uninstall entry under WOW6432Node, the 32-bit registry view, using InstallGUID
-        /// as the subkey name. Returns null when the entry or its value is absent.
+        /// as the subkey name. Returns null when the entry or its value is absent, or InstallGUID is unset.
         /// </summary>
         public string GetUnInstallString()
         {
@@ -115,14 +115,14 @@ namespace ZalriVan.RegistryStore
 
             RegistryKey HKLM = Microsoft.Win32.Registry.LocalMachine;
             RegistryKey unRegKey = HKLM.OpenSubKey("SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
-            RegistryKey guidRegKey = unRegKey.OpenSubKey(InstallGUID);
+            RegistryKey guidRegKey = InstallGUID == null ? null : unRegKey?.OpenSubKey(InstallGUID);
             if (guidRegKey != null)
             {
                 object val = guidRegKey.GetValue("UninstallString");
                 if (val != null) unInstallString = val.ToString();
                 guidRegKey.Close();
             }
-            unRegKey.Close();
+            unRegKey?.Close();
             HKLM.Close();
 
             return unInstallString;
