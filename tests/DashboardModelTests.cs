@@ -126,6 +126,16 @@ namespace Tests
 
             servers.RefreshFromRegistry(new ServerSettings { Host = null, QueryList = "" });
             Assert.Empty(servers.AllServers);
+
+            // A server's clones, whole or for one product, keep its licence total.
+            var server = ServerRMS.CreatePreferredServer(1, "srv1");
+            var feats = new RMS_WrapperLib.RMSServerFeatures { SetServerStatus = RMS_WrapperLib.eSetServerStatus.Success, GetFeaturesStatus = RMS_WrapperLib.eGetFeaturesStatus.Success };
+            feats.FeatureList.Add(new RMS_WrapperLib.RMSFeature("DALDEVANFloorES", "5.0") { TotalLicenses = 3 });
+            feats.FeatureList.Add(new RMS_WrapperLib.RMSFeature("Unknown", "1.0") { TotalLicenses = 2 });
+            server.SetFeatures(feats);
+            Assert.Equal("5", server.TotalLicensesStr);
+            Assert.Equal(("5", 2), (server.Clone().TotalLicensesStr, server.Clone().FeaturesAsIs.Count));
+            Assert.Equal(("5", 1), (server.Clone("ES").TotalLicensesStr, server.Clone("ES").FeaturesAsIs.Count));
         }
     }
 
@@ -140,6 +150,12 @@ namespace Tests
             Assert.Equal("", product.ProductVersionStr2);
             product.ProductVersion10 = 201;
             Assert.Equal("20.1", product.ProductVersionStr2);
+            Assert.True(product.IsVersionAuthorized("20.1"));
+
+            // A cleared row holds no key version, so it authorizes nothing.
+            product.Clear(true);
+            Assert.Equal(0, product.ProductVersion10);
+            Assert.False(product.IsVersionAuthorized("20.1"));
         }
     }
 }

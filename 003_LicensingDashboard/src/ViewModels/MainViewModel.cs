@@ -163,7 +163,7 @@ namespace LicensingDashboard.ViewModels
 
         #region Timer
         /// <summary>
-        /// The timer fires once. The tick disables it at the end, so this runs about a second after
+        /// The timer fires once. The tick disables it at its start, so this runs about a second after
         /// startup.
         /// </summary>
         private void startUpdateTimer()
@@ -172,6 +172,9 @@ namespace LicensingDashboard.ViewModels
             _timer.Interval = TimeSpan.FromSeconds(1);
             _timer.Tick += async (s, e) =>
             {
+                // Stopped before the await below, so no second tick repeats the registry response
+                // and the go-to function while licence data loads.
+                _timer.IsEnabled = false;
                 if (_initialLoginRequested)
                     {
                     // The flag is cleared before the await, so a tick that fires while licence

@@ -152,7 +152,8 @@ namespace LicensingDashboard.Models.Log
             catch (Exception)
             {
                 // Any failure, including in the header lines, leaves file logging disabled rather
-                // than stopping startup.
+                // than stopping startup; a writer already opened is closed.
+                _sw?.Dispose();
                 _sw = null;
                 return;
             }

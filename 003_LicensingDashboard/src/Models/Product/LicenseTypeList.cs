@@ -311,6 +311,9 @@ namespace LicensingDashboard.Models.Product
                 // NOT_USING_REGISTRY_LICENSE_TYPE can end up in it.
                 RawRegLTs.Add(newLT);
             }
+
+            // SetDynKeyLT looks for the key entry at index 0 only.
+            putKeyFirst();
         }
 
         /// <summary>

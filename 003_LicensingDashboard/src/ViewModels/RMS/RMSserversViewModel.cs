@@ -73,7 +73,9 @@ namespace LicensingDashboard.ViewModels.RMS
                     return;
 
                 if (server.ServerNameUC == ShowFeaturesServer.ServerNameUC)
-                    ServerFeaturesList = new BindableCollection<RMSFeature>(server.FeaturesAsync);
+                    ServerFeaturesList = new BindableCollection<RMSFeature>(server.FeaturesAsync
+                                      .OrderBy(x => x.ProductNameAbbrev2.DisplayOrder())
+                                      .ThenByDescending(x => x.VersionStr.ToVersion(), _versionComparer));
             };
         }
 
@@ -268,9 +270,11 @@ namespace LicensingDashboard.ViewModels.RMS
 
             //--------------------------
 
+            // A drop outside the rows (negative destNdx) or onto the server's own row moves nothing.
+            if (destNdx < 0 || destNdx == srcNdx)
+                return;
+
             int destOrderAtInsert = 0;
-            // A negative destNdx leaves the target order at 0, which only matches if some server
-            // has order 0; otherwise First() throws.
             if (destNdx >= 0)
                 destOrderAtInsert = PreferredServers[destNdx].Order;
 

@@ -135,11 +135,12 @@ namespace LicensingDashboard.ViewModels.SLS
 
         public void Handle(SLSUser slsUser)
         {
-            IsLoggedIn = slsUser.LoggedIn;
             // On logout, _slsUser keeps the last logged-in user and only the subscription list is
             // cleared. CanRenew still returns false because it checks LoggedIn.
             if (slsUser.LoggedIn) _slsUser = slsUser;
             else SubscriptionLicenses.Clear();
+            // Set after the user is stored, so the CanRenew it raises sees the new user.
+            IsLoggedIn = slsUser.LoggedIn;
         }
 
 
@@ -176,11 +177,11 @@ namespace LicensingDashboard.ViewModels.SLS
             if (slsLicenses == null) return;
             if (slsLicenses.FeaturesList == null) return;
             // Produces one entry per (feature, licence type) pair. Entries are ordered by product
-            // display order, then by expiry date. Expiration.Value throws if any licence type has
-            // no expiration, including types that the Where clause would drop later.
+            // display order, then by expiry date. Only the listed type's expirations are read, so a
+            // licence of another type with no expiration (a perpetual standalone one) is skipped.
             _subscriptionLicenseList = slsLicenses.FeaturesList
                 .SelectMany(
-                    x => x.LicenseTypeList,
+                    x => x.LicenseTypeList.Where(lt => lt.LicenseType == eSLSLicenseType.eExtSub),
                     (parent, child) => new ExpiringLicense(child.LicenseType, parent.ProductName, parent.ProductNameAbbrev2, child.Expiration.Value, child.TotalSeats))
                 .Where(x => x.LicenseType == eSLSLicenseType.eExtSub)
                 .OrderBy(x => Utility.DisplayOrder(x.ProductNameAbbrev2))
@@ -194,7 +195,7 @@ namespace LicensingDashboard.ViewModels.SLS
             buildStandaloneList(slsLicenses);
 
             _networkLicensesList = slsLicenses.FeaturesList.SelectMany(
-                    x => x.LicenseTypeList,
+                    x => x.LicenseTypeList.Where(lt => lt.LicenseType == eSLSLicenseType.eNetwork),
                     (parent, child) => new ExpiringLicense(child.LicenseType, parent.ProductName, parent.ProductNameAbbrev2, child.Expiration.Value, child.TotalSeats))
                 .Where(x => x.LicenseType == eSLSLicenseType.eNetwork)
                 .OrderBy(x => Utility.DisplayOrder(x.ProductNameAbbrev2))

@@ -112,8 +112,7 @@ namespace LicensingDashboard.Models.Sentinel.RMS
             // Bail if both the previous and current are the same
             if (ServerLastUsed != null)
             {
-                // Names are compared case-insensitively here, but FindServerByName below matches
-                // exact case, so a case-only difference adds a second entry.
+                // Names are compared case-insensitively, here and in FindServerByName below.
                 if (newMruServerUsed.ServerNameUC == ServerLastUsed.ServerNameUC)
                     return;
                 ServerLastUsed.IsLSHost = false;
@@ -218,7 +217,7 @@ namespace LicensingDashboard.Models.Sentinel.RMS
             if (string.IsNullOrEmpty(serverName))
                 return null;
 
-            ServerRMS found = AllServers.FirstOrDefault(x => x.ServerName == serverName);
+            ServerRMS found = AllServers.FirstOrDefault(x => x.ServerNameUC == serverName.ToUpper());
 
             return found;
         }

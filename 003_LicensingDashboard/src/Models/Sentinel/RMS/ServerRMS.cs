@@ -140,6 +140,7 @@ namespace LicensingDashboard.Models.Sentinel.RMS
                 InPreferredList = InPreferredList,
                 FeatureState    = FeatureState,
                 GetFeaturesError = GetFeaturesError,
+                TotalLicensesStr = TotalLicensesStr,
                 FoundOnNetwork  = FoundOnNetwork,
                 FeaturesAsIs    = FeaturesAsIs
                                         .Select(x => x.Clone())
@@ -150,7 +151,8 @@ namespace LicensingDashboard.Models.Sentinel.RMS
 
         /// <summary>
         /// Features are kept only where ProductNameAbbrev2 equals the argument; features with no
-        /// known product have a null abbreviation and are dropped unless null is passed.
+        /// known product have a null abbreviation and are dropped unless null is passed. The
+        /// licence total stays the server's.
         /// </summary>
         public ServerRMS Clone(string onlyFeaturesForProductNameAbbrev2)
         {
@@ -159,6 +161,7 @@ namespace LicensingDashboard.Models.Sentinel.RMS
                 InPreferredList   = InPreferredList,
                 FeatureState      = FeatureState,
                 GetFeaturesError  = GetFeaturesError,
+                TotalLicensesStr  = TotalLicensesStr,
                 FoundOnNetwork    = FoundOnNetwork,
                 FeaturesAsIs      = FeaturesAsIs
                                         .Where(x => x.ProductNameAbbrev2 == onlyFeaturesForProductNameAbbrev2)

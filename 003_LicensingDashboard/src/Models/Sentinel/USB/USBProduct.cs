@@ -86,7 +86,8 @@ namespace LicensingDashboard.Models.Sentinel.USB
 			AnyKeyIsSelected = anyKeySelected;
 			IsInstalled = false;
 			ProductStatus = string.Empty;
-			ProductVersion10 = 0;
+			// The setter ignores values below 10, so the version and its parts are reset here.
+			_version10 = _keyVersionMajor = _keyVersionMinor = 0;
 			ProductVersionStr2 = string.Empty;
 		}
 
@@ -196,8 +197,8 @@ namespace LicensingDashboard.Models.Sentinel.USB
 			get { return _version10; }
 			set
 			{
-				// Values below 10 are ignored, so the previous version stays; this also means the
-				// reset to 0 in Clear has no effect and the zero check below is never true.
+				// Values below 10 are ignored, so the previous version stays; Clear resets the
+				// fields itself, and the zero check below is never true.
 				if(value < 10)
 					return;
 
@@ -212,7 +213,7 @@ namespace LicensingDashboard.Models.Sentinel.USB
 					return;
 
 				// The major and minor parts are kept privately for IsVersionAuthorized; they are
-				// only updated through this setter, never by Clone or Clear directly.
+				// set through this setter and reset by Clear, never by Clone directly.
 				var result = convertVersion10_to_VersionsMajorMinor(_version10);
 				_keyVersionMajor = result.Item1;
 				_keyVersionMinor = result.Item2;

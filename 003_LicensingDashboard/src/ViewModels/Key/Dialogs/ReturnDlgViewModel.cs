@@ -51,8 +51,14 @@ namespace LicensingDashboard.ViewModels.Key.Dialogs
                     return;
                 _returnCode = value;
                 NotifyOfPropertyChange(() => ReturnCode);
+                NotifyOfPropertyChange(() => CanCopyToClipboard);
             }
         }
+
+        /// <summary>
+        /// Copy is enabled once a return code has arrived; until then there is nothing to copy.
+        /// </summary>
+        public bool CanCopyToClipboard => !string.IsNullOrEmpty(ReturnCode);
 
         public override void BtnClose()
         {

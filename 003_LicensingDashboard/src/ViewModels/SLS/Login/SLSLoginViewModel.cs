@@ -1,4 +1,6 @@
 using System;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 
 using Caliburn.Micro;
@@ -25,7 +27,30 @@ namespace LicensingDashboard.ViewModels.SLS.Login
             _wdwMgr = wdwMgr;
 
             Username = Properties.Settings.Default.SLSUsername;
-            Password = Properties.Settings.Default.SLSPassword;
+            Password = unprotect(Properties.Settings.Default.SLSPassword);
+        }
+
+        //----------------------------------
+        // The saved password is encrypted for this Windows user (DPAPI), not kept in plain text.
+
+        private static string protect(string password)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser));
+        }
+
+        private static string unprotect(string saved)
+        {
+            if (string.IsNullOrEmpty(saved))
+                return string.Empty;
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(saved), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception e) when (e is FormatException || e is CryptographicException)
+            {
+                // One saved in plain text before is not used: the user types it once more.
+                return string.Empty;
+            }
         }
 
         //----------------------------------
@@ -83,7 +108,7 @@ namespace LicensingDashboard.ViewModels.SLS.Login
             //---------------------------------
 
             Properties.Settings.Default.SLSUsername = Username;
-            Properties.Settings.Default.SLSPassword = Password;
+            Properties.Settings.Default.SLSPassword = protect(Password);
             Properties.Settings.Default.Save();
 
             //---------------------------------
